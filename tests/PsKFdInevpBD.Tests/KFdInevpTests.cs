@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
@@ -30,19 +31,27 @@ namespace PsKFdInevpBD.Tests
         }
     }
 
-    public class KFdInevpTests : IClassFixture<ServidorFixture>
+    public class KFdInevpTests : IClassFixture<ServidorFixture>, IDisposable
     {
         readonly ServidorFixture servidor;
+        readonly List<KFdInevp> clientes = new List<KFdInevp>();
 
         public KFdInevpTests(ServidorFixture servidor)
         {
             this.servidor = servidor;
         }
 
+        // Cada cliente cierra su sesion al final, como el cliente MIDAS al liberar el objeto COM.
+        public void Dispose()
+        {
+            clientes.ForEach(kactus => kactus.Dispose());
+        }
+
         KFdInevp Conectar()
         {
             KFdInevp kactus = new KFdInevp();
             kactus.Set_Appserver(servidor.HostPuerto, "KFdInevp");
+            clientes.Add(kactus);
             return kactus;
         }
 
