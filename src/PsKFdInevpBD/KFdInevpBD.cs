@@ -285,7 +285,7 @@ namespace KFdInevpBD
             {
                 p_data_out = (object)0;
                 p_txtError = ex.Message;
-                return 0;
+                return -1;
             }catch (System.Exception ex)
             {
                 throw new COMException(ex.Message);

@@ -18,11 +18,17 @@ namespace PsKFdInevpBD.Tests
 
         public ServidorFixture()
         {
+            HostPuerto = PuertoLibre();
+            host = ServidorKactus.Iniciar(HostPuerto, "KFdInevp");
+        }
+
+        public static string PuertoLibre()
+        {
             TcpListener libre = new TcpListener(IPAddress.Loopback, 0);
             libre.Start();
-            HostPuerto = "127.0.0.1:" + ((IPEndPoint)libre.LocalEndpoint).Port;
+            string hostPuerto = "127.0.0.1:" + ((IPEndPoint)libre.LocalEndpoint).Port;
             libre.Stop();
-            host = ServidorKactus.Iniciar(HostPuerto, "KFdInevp");
+            return hostPuerto;
         }
 
         public void Dispose()
@@ -91,6 +97,16 @@ namespace PsKFdInevpBD.Tests
 
             Assert.NotEqual(0, Conectar().ProgramLogin(new object[] { "ana", "" }, out datos, out error));
             Assert.Contains("vacios", error);
+
+            // Servidor que cae con la sesion abierta: Mono lo muestra como TimeoutException, que no es un login valido.
+            string hostPuerto = ServidorFixture.PuertoLibre();
+            ServiceHost caido = ServidorKactus.Iniciar(hostPuerto, "KFdInevp");
+            KFdInevp kactus2 = new KFdInevp();
+            kactus2.Set_Appserver(hostPuerto, "KFdInevp");
+            Assert.Equal(0, kactus2.ProgramLogin(new object[] { "ana", "clave" }, out datos, out error));
+            caido.Abort();
+            Assert.NotEqual(0, kactus2.ProgramLogin(new object[] { "ana", "clave" }, out datos, out error));
+            Assert.NotEqual("", error);
         }
 
         [Fact]
