@@ -6,10 +6,10 @@ namespace KactusDiscovery
     {
         public T Channel { get; private set; }
 
-        // valueA: direccion del servidor de aplicaciones (host:puerto); valueB: nombre del servicio.
-        public ServiceWrapper(string valueA, string valueB)
+        // direccion: servidor de aplicaciones (host:puerto); servicio: nombre del servicio.
+        public ServiceWrapper(string direccion, string servicio)
         {
-            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(), new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(), new EndpointAddress("net.tcp://" + direccion + "/" + servicio));
             Channel = factory.CreateChannel();
         }
     }

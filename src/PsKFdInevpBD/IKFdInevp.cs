@@ -7,7 +7,7 @@ namespace KFdInevpBD
     [GuidAttribute("745F1C86-991F-4EB9-99C0-733E785EA9C4")]  
     public interface IKFdInevp
     {    
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStDireccion, string pStServicio);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         System.DateTime BuscarFechaServidor();

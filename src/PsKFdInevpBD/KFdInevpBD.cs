@@ -17,14 +17,14 @@ namespace KFdInevpBD
         object g_data_out;
 
         string g_Txterror;
-        string g_valueA;
-	    string g_valueB;
+        string g_direccion;
+	    string g_servicio;
 
         public KFdInevp()
         {
         }
         private void InicializaServer() {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_direccion, g_servicio);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) != 0) {
                 throw new COMException(g_Txterror);
             }
@@ -478,10 +478,10 @@ namespace KFdInevpBD
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB) {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new ServiceWrapper<IDataService>(valueA, valueB).Channel;
+        public void Set_Appserver(string pStDireccion, string pStServicio) {
+            g_direccion = pStDireccion;
+            g_servicio = pStServicio;
+            com = new ServiceWrapper<IDataService>(pStDireccion, pStServicio).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
