@@ -36,7 +36,7 @@ namespace KFdInevpBD
 		    object com_out;
             try
             {
-                com_out = (object)(object)com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                com_out = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 			    if ((com_out == null))
 			    {
 				    return System.DBNull.Value;
@@ -50,7 +50,7 @@ namespace KFdInevpBD
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                com_out = (object)com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                com_out = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if ((com_out == null))
                 {
                     return System.DBNull.Value;
@@ -92,7 +92,7 @@ namespace KFdInevpBD
             object com_out;
             try
             {
-                com_out = (object)com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arr_pfm, ref OwnerData);
+                com_out = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arr_pfm, ref OwnerData);
                 Params = "";
                 return com_out;
             }
@@ -103,7 +103,7 @@ namespace KFdInevpBD
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                com_out = (object)com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arr_pfm, ref OwnerData);
+                com_out = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arr_pfm, ref OwnerData);
                 Params = "";
                 return com_out;
             }
@@ -264,7 +264,7 @@ namespace KFdInevpBD
                 object[] pv_pDataIn = (object[])p_data_in;
                 object[] pv_pDataOut;
                 int li_retValue = com.ProgramLogin(pv_pDataIn, out pv_pDataOut, out p_txtError);
-                p_data_out = (object)pv_pDataOut;
+                p_data_out = pv_pDataOut;
                 return li_retValue;
             }
             catch (FaultException ex)
@@ -283,7 +283,7 @@ namespace KFdInevpBD
             }
             catch (TimeoutException ex)
             {
-                p_data_out = (object)0;
+                p_data_out = 0;
                 p_txtError = ex.Message;
                 return -1;
             }catch (System.Exception ex)
@@ -308,7 +308,7 @@ namespace KFdInevpBD
             {
                 object[] pv_pDataOut;
                 int li_retValue = com.Generic(pv_pDataIn, out pv_pDataOut);
-                pDataOUT = (object)pv_pDataOut;
+                pDataOUT = pv_pDataOut;
                 return li_retValue;
             }
             catch (FaultException ex)
