@@ -37,7 +37,7 @@ namespace KFdInevpBD
             try
             {
                 com_out = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-			    if ((com_out == null))
+			    if (com_out == null)
 			    {
 				    return System.DBNull.Value;
 			    }
@@ -51,7 +51,7 @@ namespace KFdInevpBD
             {
                 InicializaServer();
                 com_out = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if ((com_out == null))
+                if (com_out == null)
                 {
                     return System.DBNull.Value;
                 }
@@ -69,7 +69,7 @@ namespace KFdInevpBD
 
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData)
         {
-		    if ((CommandText == null))
+		    if (CommandText == null)
 		    {
 			    CommandText = "";
 		    }
@@ -295,7 +295,7 @@ namespace KFdInevpBD
 	    public int Generic(object pDataIN, out object pDataOUT)
 	    {
 		    object[] pv_pDataIn;
-		    if ((pDataIN is DBNull))
+		    if (pDataIN is DBNull)
 		    {
 			    pv_pDataIn = new object[1];
 			    pv_pDataIn[0] = "";
@@ -407,8 +407,7 @@ namespace KFdInevpBD
             try
             {
                 object[] pDataINAux = (object[])pDataIN;
-                int pIntRetorno = com.GenerarRMT(pDataINAux);
-                return pIntRetorno;
+                return com.GenerarRMT(pDataINAux);
             }
             catch (FaultException ex)
             {
