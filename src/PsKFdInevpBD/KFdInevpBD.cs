@@ -79,20 +79,20 @@ namespace KFdInevpBD
 			    Params = "";
 		    }
 
-            object[] arr_pfm;
+            object[] arr_params;
 		    if ((Params is object[]) && !(Params is System.DBNull))
 		    {
-			    arr_pfm = (object[])Params;
+			    arr_params = (object[])Params;
 		    }
 		    else
 		    {
-			    arr_pfm = new object[1];
-			    arr_pfm[0] = Params;
+			    arr_params = new object[1];
+			    arr_params[0] = Params;
             }
             object com_out;
             try
             {
-                com_out = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arr_pfm, ref OwnerData);
+                com_out = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arr_params, ref OwnerData);
                 Params = "";
                 return com_out;
             }
@@ -103,7 +103,7 @@ namespace KFdInevpBD
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                com_out = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arr_pfm, ref OwnerData);
+                com_out = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arr_params, ref OwnerData);
                 Params = "";
                 return com_out;
             }
