@@ -103,6 +103,7 @@ namespace PsKFdInevpBD.Tests
             ServiceHost caido = ServidorKactus.Iniciar(hostPuerto, "KFdInevp");
             KFdInevp kactus2 = new KFdInevp();
             kactus2.Set_Appserver(hostPuerto, "KFdInevp");
+            clientes.Add(kactus2);
             Assert.Equal(0, kactus2.ProgramLogin(new object[] { "ana", "clave" }, out datos, out error));
             caido.Abort();
             Assert.NotEqual(0, kactus2.ProgramLogin(new object[] { "ana", "clave" }, out datos, out error));
